@@ -160,6 +160,12 @@ namespace httpsrv
 				{
 					RequestProcessor.aSrvInfo=aSrvInfo;
 				}
+				// ini interpreter application of each SPP extension
+				iniAns Sppini=new iniAns("CNGDATA/MISC/outk/spp.ini");
+				for(int j=0;j<aSrvInfo.sppexts.Length;j++)
+				{
+					aSrvInfo.AppHandleExt[j]=Sppini.ValueOf(aSrvInfo.sppexts[j]);
+				}
 				TcpListener tcpl;
 				if(args.Length==0)
 				{
