@@ -97,7 +97,11 @@ namespace XKAutoUpdate_C
             buttondown.Cursor = Cursors.Hand;
 
             this.Show();
+            this.BeginInvoke(new Action(CheckAndDownload));
+        }
 
+        void CheckAndDownload()
+        {
             common _common = new common();
             _common.DelaySleep(200);
             long localFileSize= _common.GetLocalFilePathInfo(common.DownFileNameStr);
