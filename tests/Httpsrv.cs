@@ -41,7 +41,7 @@ namespace Tests
         public void WriteFile(string name, string text, bool executable = false)
         {
             string path = Path.Combine(WebRoot, name);
-            File.WriteAllText(path, text.Replace("\r\n", "\n"));
+            File.WriteAllText(path, text);
             if (executable)
                 Process.Start("chmod", "+x " + path).WaitForExit();
         }
