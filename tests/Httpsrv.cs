@@ -51,6 +51,7 @@ namespace Tests
         {
             using (var client = new TcpClient("localhost", port == 0 ? Port : port))
             {
+                client.ReceiveTimeout = 20000;
                 var stream = client.GetStream();
                 byte[] bytes = Encoding.ASCII.GetBytes(request);
                 stream.Write(bytes, 0, bytes.Length);

@@ -65,6 +65,10 @@ namespace Tests
             Assert.Contains("\r\nContent-Length: 10\r\n", response);
             Assert.Equal("0123456789", Body(response));
             Assert.Equal(index, Body(Get("/" + D + "/")));
+            int openFiles = Directory.GetFileSystemEntries("/proc/" + server.Process.Id + "/fd").Length;
+            for (int i = 0; i < 20; i++)
+                Get("/" + D + "/data.txt");
+            Assert.InRange(Directory.GetFileSystemEntries("/proc/" + server.Process.Id + "/fd").Length, 0, openFiles + 5);
         }
 
         [Fact]
@@ -74,6 +78,13 @@ namespace Tests
             Assert.StartsWith("HTTP/1.1 206 Partial Content\r\n", response);
             Assert.Contains("\r\nContent-Range: Bytes 2-5/10\r\n", response);
             Assert.Equal("2345", Body(response));
+            response = Get("/" + D + "/data.txt", "Range: bytes=2-100\r\n");
+            Assert.Contains("\r\nContent-Range: Bytes 2-9/10\r\nContent-Length: 8\r\n", response);
+            Assert.Equal("23456789", Body(response));
+            Assert.Contains("\r\nContent-Length: 0\r\n\r\n", Get("/" + D + "/data.txt", "Range: bytes=20-\r\n"));
+            response = Get("/" + D + "/data.txt", "Range: bytes=-3\r\n");
+            Assert.StartsWith("HTTP/1.1 200 OK\r\n", response);
+            Assert.Equal("0123456789", Body(response));
         }
 
         [Fact]
@@ -82,6 +93,7 @@ namespace Tests
             Assert.Equal(notFound, Body(Get("/" + D + "/nothere.htm")));
             Assert.Equal(notFound, Body(Get("/" + D + "/../data.txt")));
             Assert.Equal(notFound, Body(Get("/data.txt")));
+            Assert.Equal(notFound, Body(server.Send("GET\r\n\r\n")));
         }
 
         [Fact]
@@ -110,6 +122,7 @@ namespace Tests
         [Fact]
         public void HeadGivesHeadersWithoutBody()
         {
+            Assert.Equal("", server.Send("HEAD\r\n\r\n"));
             string response = server.Send("HEAD /data.txt HTTP/1.1\r\n\r\n");
             Assert.StartsWith("HTTP/1.1 200 OK\r\n", response);
             Assert.Contains("\r\nContent-Length: 10\r\n", response);

@@ -164,6 +164,7 @@ namespace XKAutoUpdate_C
                 }
                 so.Close();
                 st.Close();
+                myresponse.Close();
                 labTmp.Text = "下载进度：100%";
                 Application.DoEvents();
                 System.Diagnostics.Process.Start(common.DownFileNameStr);
@@ -212,10 +213,11 @@ namespace XKAutoUpdate_C
         }
         void FormAutoUpdate_Paint(object sender, PaintEventArgs e)
         {
-            Graphics g = this.CreateGraphics();
+            Graphics g = e.Graphics;
             this.Show();
             System.Drawing.Pen p = new System.Drawing.Pen(common.PrimyColor, 1);
             g.DrawRectangle(p, 0, 0, Width - 1, Height - 1);
+            p.Dispose();
         }
 
 

@@ -40,7 +40,7 @@ namespace httpsrv
 			for(int i=0;i<LinesOfTxt;i++)
 			{
 				int index=strs[i].IndexOf(cvalue+"=",0,strs[i].Length);
-				if(index>=0)
+				if(index==0)
 				{			
 					ret=strs[i].Substring(index+cvalue.Length+1);
 					break;
@@ -59,11 +59,12 @@ namespace httpsrv
 			// This object stores the data about the thread
 			// in which it is running.
 			Thread t=Thread.CurrentThread;
+			Socket sockSendData=null;
 			try
 			{
 				// Process GET request
 				// from client socket
-				Socket sockSendData = tcpl.AcceptSocket();
+				sockSendData = tcpl.AcceptSocket();
 
 				// Response information need to be confirm
 				string strLocalIPAddress=((IPEndPoint)sockSendData.LocalEndPoint).Address.ToString();
@@ -97,6 +98,8 @@ namespace httpsrv
 			}
 			catch(SocketException e)
 			{
+				if(sockSendData!=null)
+					sockSendData.Close();
 				t.Abort();
 			}
 		}
@@ -193,6 +196,7 @@ namespace httpsrv
 					}
 					catch(Exception e)
 					{
+						Console.WriteLine("Error: "+e.ToString());
 						return;
 					}
 				}
@@ -259,9 +263,9 @@ namespace httpsrv
 		{
 			try 
 			{
-				if(length==0)
+				if(length==0||start+length>fs.Length)
 				{
-						length=fs.Length-start;
+						length=Math.Max(fs.Length-start,0);
 				}	
 				long Maxlength=8192;
 				int recvfCount=0;
@@ -303,6 +307,10 @@ namespace httpsrv
 			{
 				throw(ie);
 			}
+			finally
+			{
+				fs.Close();
+			}
 		}
 		private void sendContent(FileStream fs)
 		{
@@ -331,6 +339,7 @@ namespace httpsrv
 			string status;
 
 			FileStream fs;
+			bool fileFound=true;
 			try
 			{
 				if(filename=="/")
@@ -348,9 +357,12 @@ namespace httpsrv
 				else
 				{
 					fs=new FileStream(aSrvInfo.wwwroot+aSrvInfo.nopage,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
+					fileFound=false;
 				}
 				
-				if(start==0&&length==0)
+				if(!fileFound)
+					status="HTTP/1.1 404 Not Found";
+				else if(start==0&&length==0)
 					status="HTTP/1.1 200 OK";
 				else
 					status="HTTP/1.1 206 Partial Content";
@@ -403,9 +415,9 @@ namespace httpsrv
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 		
 			// add file range
-			if(length==0)
+			if(length==0||start+length>fs.Length)
 			{
-				length=fs.Length-start;
+				length=Math.Max(fs.Length-start,0);
 			}	
 			status="Content-Range: Bytes "+start.ToString()+"-"+(start+length-1).ToString()+"/"+fs.Length.ToString();
 			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
@@ -443,13 +455,22 @@ namespace httpsrv
 						// range of file
 						string range=aLine.Substring(aLine.IndexOf("=")+1);
 						string[] msg=range.Split('-');
-						start=Convert.ToInt64(msg[0]);
-						if(msg[1]!="")
-							length=Convert.ToInt64(msg[1])-start+1;
+						try
+						{
+							start=Convert.ToInt64(msg[0]);
+							if(msg[1]!="")
+								length=Convert.ToInt64(msg[1])-start+1;
+						}
+						catch(FormatException fe)
+						{
+							// a range without its start, or several ranges: send the whole file
+							start=0;
+							length=0;
+						}
 					}
 				}
 				// check if the request is a vaild request
-				if(isRequestSecurity(sRequestHead[1]))
+				if(sRequestHead.Length>1&&isRequestSecurity(sRequestHead[1]))
 				{
 					// check if our Domain
 					if(sRequestHead[1].ToLower().IndexOf(Domaindll.ValueOf("xinkaodomain").ToLower())>0)
@@ -472,9 +493,9 @@ namespace httpsrv
 			else if(sRequestHead[0]=="HEAD")
 			{
 				// check if the request is a vaild request
-				if(isRequestSecurity(sRequestHead[1]))
+				if(sRequestHead.Length>1&&isRequestSecurity(sRequestHead[1]))
 				{
-					PreProcessAndSendHeader(sRequestHead[1],0,0);
+					PreProcessAndSendHeader(sRequestHead[1],0,0).Close();
 				}
 			}
 				
