@@ -65,10 +65,11 @@ namespace Tests
             Assert.Contains("\r\nContent-Length: 10\r\n", response);
             Assert.Equal("0123456789", Body(response));
             Assert.Equal(index, Body(Get("/" + D + "/")));
-            int openFiles = Directory.GetFileSystemEntries("/proc/" + server.Process.Id + "/fd").Length;
+            string fds = "/proc/" + server.Process.Id + "/fd";
+            int openFiles = Directory.GetFileSystemEntries(fds).Length;
             for (int i = 0; i < 20; i++)
                 Get("/" + D + "/data.txt");
-            Assert.InRange(Directory.GetFileSystemEntries("/proc/" + server.Process.Id + "/fd").Length, 0, openFiles + 5);
+            Assert.InRange(Directory.GetFileSystemEntries(fds).Length, 0, openFiles + 5);
         }
 
         [Fact]
