@@ -11,7 +11,6 @@ namespace XKAutoUpdate_C
     public partial class FormAutoUpdate : Form
     {
 
-        private delegate void Action();
         public FormAutoUpdate()
         {
             InitializeComponent();
@@ -104,7 +103,7 @@ namespace XKAutoUpdate_C
         {
             common _common = new common();
             _common.DelaySleep(200);
-            long localFileSize= _common.GetLocalFilePathInfo(common.DownFileNameStr);
+            long localFileSize= _common.GetLocalFileSizeInfo(common.DownFileNameStr);
             long urlFileSize= _common.GetUrlFileSizeInfo(common.DownAddressStr);
 
 
@@ -136,7 +135,7 @@ namespace XKAutoUpdate_C
                 long totalDownloadedByte = 0;
                 byte[] by = new byte[1024 * 20];
 
-                int osize = st.Read(by, 0, (int)by.Length);
+                int osize = st.Read(by, 0, by.Length);
                 int second = 0;
                 long downBytes = 0;
                 DateTime starttime = DateTime.Now;
@@ -147,10 +146,10 @@ namespace XKAutoUpdate_C
                     second = DateTime.Now.Subtract(starttime).Seconds;
 
                     downBytes += osize;
-                    percent = (float)totalDownloadedByte / (float)totalBytes * 100;//% 
+                    percent = (float)totalDownloadedByte / totalBytes * 100;//% 
                     if (second >= 1)
                     {
-                        labTmp.Text = "下载进度：" + Math.Round(percent, 2).ToString() + "%" + "    下载速度：" + Math.Round((downBytes / (decimal)second / (decimal)1024 / (decimal)1024), 2).ToString() + " MB/S";
+                        labTmp.Text = "下载进度：" + Math.Round(percent, 2).ToString() + "%" + "    下载速度：" + Math.Round((downBytes / (decimal)second / 1024 / 1024), 2).ToString() + " MB/S";
                         downBytes = 0;
                         starttime = DateTime.Now;
                     }
@@ -159,7 +158,7 @@ namespace XKAutoUpdate_C
                         prog.Value = (int)totalDownloadedByte;
                     }
                     Application.DoEvents();
-                    osize = st.Read(by, 0, (int)by.Length);
+                    osize = st.Read(by, 0, by.Length);
 
                 }
                 so.Close();

@@ -42,7 +42,7 @@ namespace XKAutoUpdate_C
         }
 
         // 本地文件大小，不存在时为0
-        public long GetLocalFilePathInfo(string file)
+        public long GetLocalFileSizeInfo(string file)
         {
             if (!File.Exists(file))
             {
