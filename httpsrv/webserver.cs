@@ -8,7 +8,7 @@ namespace httpsrv
 	using System.IO;
 	using System.Diagnostics;
 
-	// streamreader
+	// reads the name=value lines of an ini file
 	public class iniAns
 	{
 		StreamReader sr;
@@ -81,14 +81,14 @@ namespace httpsrv
 				rp.RequestID=t.Name;
 				// send a GET request and response
 				Byte[] tcpbuf = new Byte[4096];
-				char[] seperator={'\r','\n'};
-				string[] sRequest=new String[32];
+				char[] separator={'\r','\n'};
+				string[] sRequest;
 				do 
 				{
-					int recv = sockSendData.Receive(tcpbuf,0,4096,SocketFlags.None);
+					int recv = sockSendData.Receive(tcpbuf,0,tcpbuf.Length,SocketFlags.None);
 					// get a correct HTTP request header
 					string Request=ASCII.GetString(tcpbuf,0,recv);
-					sRequest=Request.Split(seperator);
+					sRequest=Request.Split(separator);
 
 					string sLog="{0}"+" Request ID=[{1}] {2}->{3} :{4}";
 					Console.WriteLine(sLog,SrvMain.strGMTDateTime(),t.Name,((IPEndPoint)sockSendData.RemoteEndPoint).ToString(),((IPEndPoint)sockSendData.LocalEndPoint).ToString(),sRequest[0]);
@@ -190,8 +190,7 @@ namespace httpsrv
 						}
 						else
 						{
-							FormatException e=new FormatException();
-							throw(e);
+							throw new FormatException();
 						}
 					}
 					catch(Exception e)
@@ -239,12 +238,8 @@ namespace httpsrv
 		}
 		public static string strGMTDateTime()
 		{
-			DateTime dtmGMT;
-			DateTime dtmNow=DateTime.Now;
-			dtmGMT=dtmNow.ToUniversalTime();
-			DateTime dtmLoc=dtmGMT.AddHours(8);
-			int LocHour=dtmLoc.Hour;
-			return dtmLoc.Year.ToString()+"/"+dtmLoc.Month+"/"+dtmLoc.Day.ToString()+" "+LocHour.ToString()+":"+dtmLoc.Minute.ToString()+":"+dtmLoc.Second.ToString()+" "+"Beijing Time";
+			DateTime dtmLoc=DateTime.Now.ToUniversalTime().AddHours(8);
+			return dtmLoc.Year.ToString()+"/"+dtmLoc.Month+"/"+dtmLoc.Day.ToString()+" "+dtmLoc.Hour.ToString()+":"+dtmLoc.Minute.ToString()+":"+dtmLoc.Second.ToString()+" "+"Beijing Time";
 		}
 	}
 
@@ -252,7 +247,7 @@ namespace httpsrv
 	public class RequestProcessor
 	{
 		private static iniAns Servdll=new iniAns("CNGDATA/MISC/outk/serv.dll");
-		private static iniAns Domaindll=new iniAns("CNGDATA/domain.ini");
+		private static iniAns Domainini=new iniAns("CNGDATA/domain.ini");
 
 		public static SrvInfo aSrvInfo;
 		public Socket sockSendData;
@@ -268,22 +263,22 @@ namespace httpsrv
 						length=Math.Max(fs.Length-start,0);
 				}	
 				long Maxlength=8192;
-				int recvfCount=0;
+				int readCount=0;
 				Byte[] socketbuf = new Byte[Maxlength];
 				fs.Seek(start,SeekOrigin.Begin);
 				do 
 				{
 					Maxlength=start+length-fs.Position;
-					if(Maxlength>=8192)
+					if(Maxlength>=socketbuf.Length)
 					{
-						recvfCount = fs.Read(socketbuf,0,8192);
+						readCount = fs.Read(socketbuf,0,socketbuf.Length);
 					}
 					else
 					{
-						recvfCount = fs.Read(socketbuf,0,(int)Maxlength);
+						readCount = fs.Read(socketbuf,0,(int)Maxlength);
 					}
 				
-					sockSendData.Send(socketbuf,0,recvfCount,SocketFlags.None);
+					sockSendData.Send(socketbuf,0,readCount,SocketFlags.None);
 				} while  ( fs.Position!=start+length);
 				if(fs.Name.IndexOf(aSrvInfo.cacheDIR)>=0)
 				{
@@ -334,8 +329,8 @@ namespace httpsrv
 		}
 		private FileStream PreProcessAndSendHeader(string filename,long start,long length)
 		{
-			Encoding ASCII=Encoding.Default;
-			Byte[] senddata=new Byte[512];
+			Encoding encoding=Encoding.Default;
+			Byte[] senddata;
 			string status;
 
 			FileStream fs;
@@ -366,7 +361,7 @@ namespace httpsrv
 					status="HTTP/1.1 200 OK";
 				else
 					status="HTTP/1.1 206 Partial Content";
-				senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+				senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 				sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 			}
 			catch(IOException ie)
@@ -374,10 +369,10 @@ namespace httpsrv
 				fs=new FileStream(aSrvInfo.wwwroot+aSrvInfo.nopage,FileMode.Open,FileAccess.Read,FileShare.ReadWrite);
 				filename=aSrvInfo.nopage;
 				status="HTTP/1.1 302 Found";
-				senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+				senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 				sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 				status="Location: http://"+((IPEndPoint)sockSendData.LocalEndPoint).ToString()+"/"+aSrvInfo.nopage;
-				senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+				senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 				sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 
 			}
@@ -387,31 +382,31 @@ namespace httpsrv
 				filename=aSrvInfo.wrongrequestpage;
 				status="HTTP/1.1 302 Found";
 				// For Send Header
-				senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+				senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 				sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 				status="Location: http://"+((IPEndPoint)sockSendData.LocalEndPoint).ToString()+"/"+aSrvInfo.wrongrequestpage;
-				senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+				senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 				sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 			}
 			
 			// add Date
 			status="Date: "+SrvMain.strGMTDateTime();
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 			
 			// add Server 
 			status="Server: httpsrv/1.0";
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 
 			// add MIME Teller
 			status="MIME-Version: 1.0";
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 			
 			// add Content-type
 			status="Content-Type: "+getMIMEType(filename);
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 		
 			// add file range
@@ -420,22 +415,22 @@ namespace httpsrv
 				length=Math.Max(fs.Length-start,0);
 			}	
 			status="Content-Range: Bytes "+start.ToString()+"-"+(start+length-1).ToString()+"/"+fs.Length.ToString();
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 
 			// add Content-Length 
 			status="Content-Length: "+length.ToString();
-			senddata=ASCII.GetBytes((status+"\r\n").ToCharArray());
+			senddata=encoding.GetBytes((status+"\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 		
 			// add a blank line to end the HTTP response Header.
-			senddata=ASCII.GetBytes(("\r\n").ToCharArray());
+			senddata=encoding.GetBytes(("\r\n").ToCharArray());
 			sockSendData.Send(senddata,0,senddata.Length,SocketFlags.None);
 			
 			return fs;
 		}
 		
-		// return request back to client,means means keepalive
+		// return request back to client,means keepalive
 		public bool ParseRequestAndProcess(string[] RequestLines)
 		{
 			// explain the first line of request
@@ -461,7 +456,7 @@ namespace httpsrv
 							if(msg[1]!="")
 								length=Convert.ToInt64(msg[1])-start+1;
 						}
-						catch(FormatException fe)
+						catch(FormatException)
 						{
 							// a range without its start, or several ranges: send the whole file
 							start=0;
@@ -473,9 +468,9 @@ namespace httpsrv
 				if(sRequestHead.Length>1&&isRequestSecurity(sRequestHead[1]))
 				{
 					// check if our Domain
-					if(sRequestHead[1].ToLower().IndexOf(Domaindll.ValueOf("xinkaodomain").ToLower())>0)
+					if(sRequestHead[1].ToLower().IndexOf(Domainini.ValueOf("xinkaodomain").ToLower())>0)
 					{
-						string dispfile=sRequestHead[1].ToLower().Substring(sRequestHead[1].ToLower().IndexOf(Domaindll.ValueOf("xinkaodomain").ToLower())+Domaindll.ValueOf("xinkaodomain").ToLower().Length);
+						string dispfile=sRequestHead[1].ToLower().Substring(sRequestHead[1].ToLower().IndexOf(Domainini.ValueOf("xinkaodomain").ToLower())+Domainini.ValueOf("xinkaodomain").ToLower().Length);
 						// process the request
 						sendContent(PreProcessAndSendHeader(dispfile,start,length),start,length);
 					}
@@ -534,10 +529,10 @@ namespace httpsrv
 				return true;
 			}
 			// if the file is registed an interpreter application
-			string LastName=filename.Substring(filename.LastIndexOf(".")+1);
+			string exten=filename.Substring(filename.LastIndexOf(".")+1);
 			for(int i=0;i<aSrvInfo.sppexts.Length;i++)
 			{
-				if(LastName==aSrvInfo.sppexts[i]&&aSrvInfo.AppHandleExt[i]!="")
+				if(exten==aSrvInfo.sppexts[i]&&aSrvInfo.AppHandleExt[i]!="")
 				{
 					return true;
 				}
@@ -623,13 +618,11 @@ namespace httpsrv
 			}
 			catch(System.Runtime.InteropServices.ExternalException ee)
 			{
-				IOException ie=new IOException();
-				throw(ie);
+				throw new IOException();
 			}
 			catch(System.SystemException se)
 			{
-				ArgumentException ae=new ArgumentException();
-				throw(ae);
+				throw new ArgumentException();
 			}
 		}
 	}
